@@ -32,10 +32,9 @@ public class DataFields : MonoBehaviour
         {
             if (this.id == item.school_type_id)
             {
+                controllersAccess.uIController.GradeSelection.gameObject.GetComponent<gradeController>().ResetContent();
                 for (int i = 0; i < item.grades.Length; i++)
                 {
-                    // fillGrade clears the container each time, so after the loop only the last
-                    // grade of the matching school remains shown.
                     controllersAccess.uIController.GradeSelection.gameObject.GetComponent<gradeController>().fillGrade(item.grades[i]);
 
                 }

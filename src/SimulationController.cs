@@ -320,7 +320,7 @@ public class SimulationController : MonoBehaviour {
 
             }
             else
-                loader.fillAmount = (wwwFile.downloadProgress / FIXEDtotalFilestoDownload)/100 + (currentDownloadingFile / FIXEDtotalFilestoDownload);
+                loader.fillAmount = (wwwFile.downloadProgress / FIXEDtotalFilestoDownload) + (currentDownloadingFile / FIXEDtotalFilestoDownload);
 
             if ((wwwFile.downloadProgress / FIXEDtotalFilestoDownload) < 1)
             {
@@ -329,7 +329,7 @@ public class SimulationController : MonoBehaviour {
             }
 
             else
-                loaderPrecent.text = ((int)(wwwFile.downloadProgress / FIXEDtotalFilestoDownload) + (int)((currentDownloadingFile / FIXEDtotalFilestoDownload) * 100)).ToString();
+                loaderPrecent.text = ((int)((wwwFile.downloadProgress / FIXEDtotalFilestoDownload) * 100) + (int)((currentDownloadingFile / FIXEDtotalFilestoDownload) * 100)).ToString();
 
         }
       

@@ -29,8 +29,7 @@ using UnityEngine;
     public void CameraTransfere()
     { 
         Camera.transform.localPosition = new Vector3(-84.5f, 3.77f, -257.5f);
-        // An all-zero quaternion is not a unit rotation; Unity does not treat it as identity.
-        Camera.transform.localRotation = new Quaternion(0, 0, 0, 0);
+        Camera.transform.localRotation = Quaternion.identity;
         VO2.SetActive(true);
         VO1.SetActive(false);
         area1.SetActive(false);

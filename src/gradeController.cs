@@ -74,7 +74,7 @@ public class gradeController : MonoBehaviour
     /// Destroy takes effect at frame end, so children still count during the loop and indices stay
     /// valid.
     /// </summary>
-    private void ResetContent()
+    public void ResetContent()
     {
 
 
@@ -114,7 +114,6 @@ public class gradeController : MonoBehaviour
     }
     public void fillGrade(gradeofSchool resp)
     {
-        ResetContent();
         FillNewsDataGrade(resp);
     }
 
