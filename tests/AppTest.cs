@@ -34,6 +34,7 @@ public abstract class AppTest : IDisposable
     public void Dispose()
     {
         Host.Clear();
+        Directory.Delete(Host.DataPath, true);
     }
 
     static string StartServer()

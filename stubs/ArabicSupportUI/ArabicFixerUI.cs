@@ -13,7 +13,6 @@ namespace ArabicSupportUI
         // initial, medial are consecutive from U+FE80); 0 = not shaped.
         const string Table = "122224242444442222444444440000004444444224";
         const string Alefs = "\u0622\u0623\u0625\u0627";
-        const string Pairs = "()[]{}<>";
 
         public static string FixByLength(string text, bool showTashkeel, bool useHinduNumbers, int length)
         {
@@ -24,34 +23,31 @@ namespace ArabicSupportUI
             var clean = new StringBuilder();
             foreach (char c in text)
             {
-                if (c == '\r' || (!showTashkeel && IsMark(c)))
+                if (!showTashkeel && IsMark(c))
                 {
                     continue;
                 }
                 clean.Append(useHinduNumbers && c >= '0' && c <= '9' ? (char)(c + 0x630) : c);
             }
             var lines = new List<string>();
-            foreach (string para in clean.ToString().Split('\n'))
+            string line = null;
+            foreach (string word in clean.ToString().Split(' '))
             {
-                string line = null;
-                foreach (string word in para.Split(' '))
+                if (line == null)
                 {
-                    if (line == null)
-                    {
-                        line = word;
-                    }
-                    else if (length > 0 && line.Length + 1 + word.Length > length)
-                    {
-                        lines.Add(Reverse(Shape(line)));
-                        line = word;
-                    }
-                    else
-                    {
-                        line += " " + word;
-                    }
+                    line = word;
                 }
-                lines.Add(Reverse(Shape(line)));
+                else if (line.Length + 1 + word.Length > length)
+                {
+                    lines.Add(Reverse(Shape(line)));
+                    line = word;
+                }
+                else
+                {
+                    line += " " + word;
+                }
             }
+            lines.Add(Reverse(Shape(line)));
             return string.Join("\n", lines);
         }
 
@@ -129,7 +125,7 @@ namespace ArabicSupportUI
                 {
                     j--;
                 }
-                int marks = j + 1, start = j + 1, m = Pairs.IndexOf(s[j]);
+                int marks = j + 1, start = j;
                 for (int k = j; k >= 0 && !IsRtl(s[k]); k--)
                 {
                     if (IsLtr(s[k]))
@@ -137,15 +133,14 @@ namespace ArabicSupportUI
                         start = k;
                     }
                 }
-                // A closing bracket stays in the run when its opening one is inside it.
-                if (IsLtr(s[j]) || m % 2 == 1 && start < j && s.IndexOf(Pairs[m - 1], start, j - start) >= 0)
+                if (IsLtr(s[j]))
                 {
                     sb.Append(s, start, j - start + 1);
                     j = start;
                 }
                 else
                 {
-                    sb.Append(m < 0 ? s[j] : Pairs[m ^ 1]);
+                    sb.Append(s[j]);
                 }
                 sb.Append(s, marks, i + 1 - marks);
                 i = j;
