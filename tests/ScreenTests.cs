@@ -67,11 +67,12 @@ public class ScreenTests : AppTest
         Assert.False(ui.sound.isPlaying);
         Assert.Equal("Off", Find("Settings/Sound").GetComponent<Image>().sprite.name);
 
-        ui.playSFX();
+        openSubject math = Find("Subjects/Math").GetComponent<openSubject>();
+        math.MoveToSubject();
         Assert.False(ui.sfx.isPlaying);
         ui.SFXSettings();
         Assert.Equal("On", Find("Settings/SFX").GetComponent<Image>().sprite.name);
-        ui.playSFX();
+        math.MoveToSubject();
         Assert.True(ui.sfx.isPlaying);
     }
 

@@ -18,7 +18,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler = new DownloadHandler();
         public float downloadProgress { get; private set; }
         public ulong downloadedBytes { get; private set; }
-        public string error { get; private set; }
 
         public UnityWebRequest(string url, HttpMethod method)
         {
@@ -34,7 +33,7 @@ namespace UnityEngine.Networking
         public void SetRequestHeader(string name, string value) => request.Headers.TryAddWithoutValidation(name, value);
 
         /// <summary>
-        /// A missing file, a failed request or no network gives empty data and an error.
+        /// A missing file, a failed request or no network gives empty data, and is logged.
         /// </summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -62,8 +61,7 @@ namespace UnityEngine.Networking
             }
             catch (Exception e)
             {
-                error = e.Message;
-                Debug.Log(request.RequestUri + ": " + error);
+                Debug.Log(request.RequestUri + ": " + e.Message);
             }
             downloadHandler.data = data;
             downloadedBytes = (ulong)data.Length;
