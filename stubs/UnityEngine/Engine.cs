@@ -26,9 +26,9 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static event Action lowMemory;
 
-        public static void OpenURL(string url) => Host.Open(url);
+        public static void OpenURL(string url) => Host.OpenedURL = url;
 
-        public static void Quit() => Host.Quit();
+        public static void Quit() => Host.QuitRequested = true;
     }
 
     public static class Screen

@@ -22,8 +22,8 @@ namespace UnityEngine
         internal static List<(MonoBehaviour owner, string method, float at)> invokes = new List<(MonoBehaviour, string, float)>();
         static List<KeyCode> pressed = new List<KeyCode>();
 
-        public static string OpenedURL { get; private set; }
-        public static bool QuitRequested { get; private set; }
+        public static string OpenedURL { get; internal set; }
+        public static bool QuitRequested { get; internal set; }
 
         public static IEnumerable<GameObject> Roots => objects.Where(o => o.transform.parent == null);
 
@@ -42,10 +42,6 @@ namespace UnityEngine
             get => Application.internetReachability;
             set => Application.internetReachability = value;
         }
-
-        internal static void Open(string url) => OpenedURL = url;
-
-        internal static void Quit() => QuitRequested = true;
 
         /// <summary>
         /// An object by its path from the roots: names, or a number for a child by index.
