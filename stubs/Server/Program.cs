@@ -87,10 +87,6 @@ api.MapPost("/student/simulation-answers", async (HttpRequest r) =>
     {
         return Answer("401", "Unauthenticated");
     }
-    if (string.IsNullOrWhiteSpace(report))
-    {
-        return Answer("422", "The report is required");
-    }
     lock (s.Reports)
     {
         s.Reports.Add(report);
