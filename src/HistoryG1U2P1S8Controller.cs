@@ -39,6 +39,7 @@ public class HistoryG1U2P1S8Controller : MonoBehaviour
 
     public void ExitHologram()
     {
+        StopAllCoroutines();
         StartCoroutine(MovingOut());
     }
 
@@ -46,9 +47,9 @@ public class HistoryG1U2P1S8Controller : MonoBehaviour
     {
         Vector3 direction = (targetPos - playerTransform.position).normalized;
 
-        // The direction is fixed at the start; the loop ends within 1 unit and snaps to the
-        // target, so a large speed step cannot loop forever.
-        while (Vector3.Distance(targetPos, playerTransform.position) >= 1f)
+        // The direction is fixed at the start; the loop ends within 1 unit or one step of the
+        // target and snaps to it, so a large speed step cannot pass it and loop forever.
+        while (Vector3.Distance(targetPos, playerTransform.position) >= Mathf.Max(1f, speed * Time.deltaTime))
         {
             playerTransform.position += direction * speed * Time.deltaTime;
 

@@ -16,7 +16,6 @@ public static class PlayerPrefsKeys
     public const string SFX = "SFX";
     public const string firstTime = "firstTime";
     public const string QuestionsReport = "QuestionsReport";
-    public const string Pass = "Pass";
     public const string email = "email";
     public const string fullName = "fullName";
 }

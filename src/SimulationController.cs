@@ -41,6 +41,7 @@ public class SimulationController : MonoBehaviour {
         if (wwwFile != null)
         {
             wwwFile.Dispose();
+            wwwFile = null;
         }
 
         controllersAccess.uIController.loading.gameObject.SetActive(true);
@@ -95,12 +96,10 @@ public class SimulationController : MonoBehaviour {
         print(resp);
         controllersAccess.uIController.loading.gameObject.SetActive(false);
         Response responsable = JsonUtility.FromJson<Response>(resp);
-        // The raw response is cached before the status check, keyed by the first data item's id,
-        // and the data array must have at least one item.
-        PlayerPrefs.SetString(PlayerPrefsKeys.simualtion + responsable.data[0].simulation_id, resp);
-
         if (responsable.status == true)
         {
+            // A good response is cached, keyed by the first data item's id.
+            PlayerPrefs.SetString(PlayerPrefsKeys.simualtion + responsable.data[0].simulation_id, resp);
             files = responsable.data[0].files;
             mainScene = responsable.data[0].mainScene;
             unityQuest = responsable.data[0].unityQuest;
@@ -112,6 +111,11 @@ public class SimulationController : MonoBehaviour {
                 StartCoroutine(FillImages(item.image));
 
             }
+        }
+        else
+        {
+            controllersAccess.uIController.alert.GetComponent<updateAlert>().msg = responsable.msg;
+            controllersAccess.uIController.alert.gameObject.SetActive(true);
         }
     }
 
@@ -201,6 +205,7 @@ public class SimulationController : MonoBehaviour {
 
                 GameObject.Find("Lisson Image").GetComponent<Image>().sprite = temp;
             }
+            www.Dispose();
         }
         else
         {
@@ -221,10 +226,11 @@ public class SimulationController : MonoBehaviour {
                  new Vector2(0, 0));
 
                 GameObject.Find("Lisson Image").GetComponent<Image>().sprite = temp;
-
+                www.Dispose();
             }
             else
             {
+                www.Dispose();
                 www = UnityWebRequestTexture.GetTexture(imageURL);
                 yield return www.SendWebRequest();
                
@@ -265,6 +271,7 @@ public class SimulationController : MonoBehaviour {
         fileFound = new bool[files.Length];
         totalFilestoDownload = files.Length;
         FIXEDtotalFilestoDownload = totalFilestoDownload;
+        indexOfAssetBundle = -1;
 
         for (int i = 0; i < fileFound.Length; i++)
             fileFound[i] = false;
@@ -274,7 +281,7 @@ public class SimulationController : MonoBehaviour {
         {
 
             // The last file whose name contains "vr" is treated as the asset bundle that openScene
-            // loads.
+            // loads; with none, the index stays -1.
             if (files[i].name.Contains("vr"))
             {
                 indexOfAssetBundle = i;
@@ -337,6 +344,7 @@ public class SimulationController : MonoBehaviour {
     IEnumerator DOWNLOAD(string mode)
     {
 
+        bool failed = false;
         for (int i = 0; i < files.Length; i++)
         {
             if (!fileFound[i])
@@ -349,9 +357,10 @@ public class SimulationController : MonoBehaviour {
 
                 yield return wwwFile.SendWebRequest();
 
-                // A file is kept only when the downloaded byte count, as text, equals the HEAD
-                // Content-Length header; a missing header or any size mismatch never matches.
-                if (wwwFile.downloadedBytes.ToString() == wwwFileSize.GetResponseHeader("Content-Length"))
+                // A file is kept when its request succeeded and the downloaded byte count, as text,
+                // equals the HEAD Content-Length header, if the server sent one.
+                string length = wwwFileSize.GetResponseHeader("Content-Length");
+                if (wwwFile.error == null && (length == null || wwwFile.downloadedBytes.ToString() == length))
                 {
                     string targetPath = PathInsideFolder(Application.persistentDataPath, files[i].name);
                     if (targetPath != null)
@@ -363,9 +372,8 @@ public class SimulationController : MonoBehaviour {
                 }
                 else
                 {
-                    // Stepping the index back retries the same file on the next pass, with no
-                    // limit, so a file that never matches keeps this loop running.
-                    i--;
+                    // A failed or cut-short file ends the download; its buttons can start it again.
+                    failed = true;
                 }
                 wwwFile.Dispose();
                 wwwFile = null;
@@ -374,6 +382,14 @@ public class SimulationController : MonoBehaviour {
 
                 Resources.UnloadUnusedAssets();
                 Caching.ClearCache();
+                if (failed)
+                {
+                    vr.interactable = true;
+                    video.interactable = true;
+                    controllersAccess.uIController.alert.GetComponent<updateAlert>().msg = "Check your internet connnection!";
+                    controllersAccess.uIController.alert.gameObject.SetActive(true);
+                    yield break;
+                }
             }
         }
 
@@ -395,10 +411,11 @@ public class SimulationController : MonoBehaviour {
     }
 
     void openScene(string mode) {
-        // Nothing opens unless a file name containing "vr" was found; the index keeps its value
-        // from earlier calls.
+        // Nothing opens unless a file name containing "vr" was found; a bundle loaded by an earlier
+        // opening is unloaded first.
         if (indexOfAssetBundle != -1)
         {
+            AssetBundle.UnloadAllAssetBundles(false);
 
             string bundlePath = PathInsideFolder(Application.persistentDataPath, files[indexOfAssetBundle].name);
             if (bundlePath != null)

@@ -37,7 +37,7 @@ public class UIController : MonoBehaviour {
     public Stack<RectTransform> previousViews;
 
     bool validationFlag;
-    const string MatchEmailPattern = @"^([a-zA-Z0-9_\-\.]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([a-zA-Z0-9\-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$";
+    const string MatchEmailPattern = @"^([a-zA-Z0-9_\-\.]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([a-zA-Z0-9\-]+\.)+))([a-zA-Z]{2,}|[0-9]{1,3})(\]?)$";
 
 
     public GameObject SoundSettingsBTN;
@@ -203,7 +203,6 @@ public class UIController : MonoBehaviour {
         Hashtable hashtable = new Hashtable();
         hashtable.Add("email", email);
         hashtable.Add("password", password);
-        PlayerPrefs.SetString(PlayerPrefsKeys.Pass, password);
         PlayerPrefs.SetString(PlayerPrefsKeys.email, email);
         hashtable.Add("lang", PlayerPrefs.GetString(PlayerPrefsKeys.Language));
         APIController.CALLAPI("/student/login", ApiType.Post, ApiFunctionCAllName.SignIn, null, hashtable);
@@ -215,7 +214,6 @@ public class UIController : MonoBehaviour {
         hashtable.Add("fullname", regInfos.fullName.text);
         hashtable.Add("email", regInfos.email.text);
         hashtable.Add("password", regInfos.password.text);
-        PlayerPrefs.SetString(PlayerPrefsKeys.Pass, regInfos.password.text);
         hashtable.Add("grade_id", PlayerPrefs.GetString(PlayerPrefsKeys.gradeID));
          APIController.CALLAPI("/student/register", ApiType.Post, ApiFunctionCAllName.SignUp, null, hashtable);
 
@@ -287,7 +285,6 @@ public class UIController : MonoBehaviour {
         if (response.status == true)
         {
             previousViews.Clear();
-            PlayerPrefs.SetString(PlayerPrefsKeys.Pass, changePasswordFieldNew.text);
             TransitTo(whatsNew);
 
         }
@@ -377,7 +374,10 @@ public class UIController : MonoBehaviour {
         destination = previousViews.Peek();
         currentView = destination;
         destination.gameObject.SetActive(true);
-        updateHeaderAndFooter(destination);
+        if (destination.GetComponent<headerFooterController>() != null)
+        {
+            updateHeaderAndFooter(destination);
+        }
         
     }
 

@@ -32,11 +32,16 @@ public class fixArabicInputData : MonoBehaviour
     {
         if (!controllersAccess.uIController.IsEnglish(input.text))
         {
-            // An emptied field clears the record; any other change appends only the last
-            // character, so deletions in the middle are not tracked.
+            // An emptied field clears the record and a shorter one drops its last character; any
+            // other change appends only the last character, so deletions in the middle are not
+            // tracked.
             if (input.text == string.Empty)
             {
                 before.Remove(0, before.Length);
+            }
+            else if (input.text.Length < before.Length)
+            {
+                before.Remove(before.Length - 1, 1);
             }
             else
             {

@@ -48,6 +48,7 @@ public class gradeController : MonoBehaviour
             }
             else
             {
+                controllersAccess.uIController.loading.gameObject.SetActive(false);
                 controllersAccess.uIController.alert.GetComponent<updateAlert>().msg = "Please check your internet Connection";
 
                 controllersAccess.uIController.alert.gameObject.SetActive(true);
@@ -89,8 +90,8 @@ public class gradeController : MonoBehaviour
         ApiControler.onChangeGrade -= OnApiResponse;
     }
     /// <summary>
-    /// Every response, whatever its status, overwrites the cached school list, which MoveToGrade
-    /// reads later.
+    /// A response with a true status overwrites the cached school list, which MoveToGrade reads
+    /// later.
     /// </summary>
     public void OnApiResponse(string resp)
     {
@@ -99,11 +100,10 @@ public class gradeController : MonoBehaviour
         ResetContent();
         Response fullresp = JsonUtility.FromJson<Response>(resp);
 
-        PlayerPrefs.SetString(PlayerPrefsKeys.school, resp);
-
         // A false status leaves the container empty, since it was cleared above.
         if (fullresp.status)
         {
+            PlayerPrefs.SetString(PlayerPrefsKeys.school, resp);
             foreach (DataItem item in fullresp.data)
             {
                 FillNewsData(item);

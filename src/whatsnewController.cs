@@ -40,6 +40,8 @@ public class whatsnewController : MonoBehaviour
 	{
 		controllersAccess.uIController.loading.gameObject.SetActive(true);
 		ResetContent();
+		currentpage = 1;
+		lastPage = 1;
 
 		System.DateTime today = new System.DateTime(System.DateTime.Now.Year, System.DateTime.Now.Month, System.DateTime.Now.Day);
 		date.GetComponent<Text>().text = today.DayOfWeek + ", " + System.DateTime.Now.ToString("MMMM") + " " + System.DateTime.Now.Day;
@@ -83,6 +85,7 @@ public class whatsnewController : MonoBehaviour
 		if (currentpage != lastPage && getNews)
 		{
 			currentpage++;
+			getNews = false;
 
 			Hashtable sHeaders = new Hashtable();
 			sHeaders.Add("Authorization", PlayerPrefs.GetString(PlayerPrefsKeys.Token));
@@ -112,14 +115,14 @@ public class whatsnewController : MonoBehaviour
 		controllersAccess.uIController.loading.gameObject.SetActive(false);
 		getNews = true;
 		Response response = JsonUtility.FromJson<Response>(resp);
-		if (response.data[0].current_page == 1)
-		{
-			PlayerPrefs.SetString(PlayerPrefsKeys.whatsNew, resp);
-		}
-		lastPage = response.data[0].last_page;
-
 		if (response.status == true)
 		{
+			if (response.data[0].current_page == 1)
+			{
+				PlayerPrefs.SetString(PlayerPrefsKeys.whatsNew, resp);
+			}
+			lastPage = response.data[0].last_page;
+
 			foreach (var dataItem in response.data[0].items)
 			{
 				FillNewsData(dataItem);
@@ -223,8 +226,11 @@ public class whatsnewController : MonoBehaviour
 
 				yield return www.SendWebRequest();
 
-				contentContainer.transform.GetChild(i).transform.Find("Image").GetComponent<Image>().sprite = Sprite.Create(((DownloadHandlerTexture)www.downloadHandler).texture,
-					new Rect(0, 0, ((DownloadHandlerTexture)www.downloadHandler).texture.width, ((DownloadHandlerTexture)www.downloadHandler).texture.height), new Vector2(0, 0));
+				if (www.downloadHandler.data.Length > 0)
+				{
+					contentContainer.transform.GetChild(i).transform.Find("Image").GetComponent<Image>().sprite = Sprite.Create(((DownloadHandlerTexture)www.downloadHandler).texture,
+						new Rect(0, 0, ((DownloadHandlerTexture)www.downloadHandler).texture.width, ((DownloadHandlerTexture)www.downloadHandler).texture.height), new Vector2(0, 0));
+				}
 
 				www.Dispose();
 				Resources.UnloadUnusedAssets();
@@ -261,6 +267,7 @@ public class whatsnewController : MonoBehaviour
 				}
 				else
 				{
+					www.Dispose();
 					www = UnityWebRequestTexture.GetTexture(dataItem.image);
 					yield return www.SendWebRequest();
 					contentContainer.transform.GetChild(i).transform.Find("Image").GetComponent<Image>().sprite = Sprite.Create(((DownloadHandlerTexture)www.downloadHandler).texture,
@@ -350,6 +357,7 @@ public class whatsnewController : MonoBehaviour
 	// Coroutine to download the simulation scene and questions.
 	IEnumerator DOWNLOAD(string mode)
 	{
+		bool failed = false;
 		for (int i = 0; i < files.Length; i++)
 		{
 			string targetPath = fileFound[i] ? null : ResolveInFolder(Application.persistentDataPath, files[i].name);
@@ -359,14 +367,15 @@ public class whatsnewController : MonoBehaviour
 				yield return wwwFileSize.SendWebRequest();
 				wwwFile = UnityWebRequest.Get(files[i].path);
 				yield return wwwFile.SendWebRequest();
-				if (wwwFile.downloadedBytes.ToString() == wwwFileSize.GetResponseHeader("Content-Length"))
+				string length = wwwFileSize.GetResponseHeader("Content-Length");
+				if (wwwFile.error == null && (length == null || wwwFile.downloadedBytes.ToString() == length))
 				{
 					File.WriteAllBytes(targetPath, wwwFile.downloadHandler.data);
 				}
 				else
 				{
-					// If the content length does not match the downloaded file size, we have to download it again.
-					i--;
+					// A failed download, or one whose size does not match the content length, ends here.
+					failed = true;
 				}
 			}
 			if (wwwFile != null)
@@ -381,6 +390,12 @@ public class whatsnewController : MonoBehaviour
 			}
 			Resources.UnloadUnusedAssets();
 			Caching.ClearCache();
+			if (failed)
+			{
+				controllersAccess.uIController.alert.GetComponent<updateAlert>().msg = "Check your internet connnection!";
+				controllersAccess.uIController.alert.gameObject.SetActive(true);
+				yield break;
+			}
 		}
 		openScene(mode);
 	}
@@ -402,6 +417,7 @@ public class whatsnewController : MonoBehaviour
 			{
 				return;
 			}
+			AssetBundle.UnloadAllAssetBundles(false);
 			AssetBundle SceneAssetBundle = AssetBundle.LoadFromFile(bundlePath);
 			if (mode == "normal")
 			{

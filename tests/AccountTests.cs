@@ -1,3 +1,4 @@
+using System.IO;
 using LanbeVan.VR.SDK;
 using UnityEngine;
 using UnityEngine.UI;
@@ -60,6 +61,7 @@ public class AccountTests : AppTest
         Assert.True(Shown("LetsStart"));
         Assert.Equal("Sara Ali", PlayerPrefs.GetString(PlayerPrefsKeys.fullName));
         Assert.NotEqual(string.Empty, PlayerPrefs.GetString(PlayerPrefsKeys.Token));
+        Assert.DoesNotContain("secret1", File.ReadAllText(Path.Combine(Host.DataPath, "PlayerPrefs.json")));
 
         ui.logout();
         ui.TransitTo(View("Login"));
@@ -70,6 +72,13 @@ public class AccountTests : AppTest
     [Fact]
     public void SignUpListsSchoolsAndAllTheirGradesThenRegistersAndSignsIn()
     {
+        Host.Reachability = NetworkReachability.NotReachable;
+        Start();
+        ui.TransitTo(View("GradeSelection"));
+        Assert.Equal("Please check your internet Connection", Alert());
+        Assert.False(Shown("Loading"));
+
+        Host.Clear();
         Start();
         ui.TransitTo(View("GradeSelection"));
         Host.Run(0.1f);
@@ -132,7 +141,7 @@ public class AccountTests : AppTest
         ui.changePassword();
         Host.Run(0.1f);
         Assert.True(Shown("WhatsNew"));
-        Assert.Equal("secret9", PlayerPrefs.GetString(PlayerPrefsKeys.Pass));
+        Assert.DoesNotContain("secret9", File.ReadAllText(Path.Combine(Host.DataPath, "PlayerPrefs.json")));
         Assert.True((bool)Post("/student/login", "email", email, "password", "secret9")["status"]);
     }
 

@@ -84,7 +84,7 @@ public class ScreenTests : AppTest
         ui.TransitTo(View("PasswordSignUp"));
         InputField name = Field("PasswordSignUp/FullName");
         fixArabicInputData typing = name.GetComponent<fixArabicInputData>();
-        foreach (string typed in new[] { "م", "مح", "محم", "محمد" })
+        foreach (string typed in new[] { "م", "مح", "محم", "محمم", "محم", "محمد" })
         {
             name.text = typed;
             typing.Append(name);

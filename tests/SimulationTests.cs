@@ -37,7 +37,14 @@ public class SimulationTests : AppTest
         Host.Run(0.5f);
         Assert.Equal("Simple Circuits", CardText(11, "Lesson name"));
 
+        ui.TransitTo(View("Profile"));
+        ui.TransitTo(View("WhatsNew"));
+        Host.Run(1.6f);
+        Assert.Equal("Simple Circuits", CardText(11, "Lesson name"));
+        Assert.NotNull(Card(2).Find("Image").GetComponent<Image>().sprite);
+
         Host.Clear();
+        File.Delete(Path.Combine(Host.DataPath, "images", "sim10.png"));
         Host.Reachability = NetworkReachability.NotReachable;
         Start(1.6f);
         Assert.Equal(11, Find("WhatsNew/Content").transform.childCount);
@@ -62,6 +69,12 @@ public class SimulationTests : AppTest
         Assert.Equal("Look inside an erupting volcano.", TextOf("Simulation/Summary Content"));
         Assert.NotNull(Find("Simulation/Lisson Image").GetComponent<Image>().sprite);
 
+        ui.BackFromView();
+        Card(4).GetComponent<DataFields>().id = "99";
+        OpenDetails(4);
+        Assert.Equal("Simulation not found", Alert());
+
+        Host.Run(3f);
         ui.BackFromView();
         Host.Reachability = NetworkReachability.NotReachable;
         OpenDetails(2);
@@ -93,5 +106,25 @@ public class SimulationTests : AppTest
         Assert.True(SceneLoader.vrMode);
         Assert.Equal(ScreenOrientation.LandscapeLeft, Screen.orientation);
         Assert.Equal("quest11", PlayerPrefs.GetString(PlayerPrefsKeys.Questions));
+
+        ui.BackFromView();
+        OpenDetails(2);
+        simulation.downloadSimulation("normal");
+        Host.Step();
+        ui.BackFromView();
+        TextWriter console = Console.Error;
+        StringWriter log = new StringWriter();
+        Console.SetError(log);
+        OpenDetails(2);
+        Console.SetError(console);
+        Assert.DoesNotContain("ObjectDisposedException", log.ToString());
+
+        SceneLoader.loadedScene = null;
+        Host.Reachability = NetworkReachability.NotReachable;
+        simulation.downloadSimulation("normal");
+        Host.Run(0.2f);
+        Assert.Equal("Check your internet connnection!", Alert());
+        Assert.True(simulation.vr.interactable);
+        Assert.Null(SceneLoader.loadedScene);
     }
 }

@@ -203,6 +203,11 @@ namespace UnityEngine
             return new Coroutine();
         }
 
+        public void StopAllCoroutines()
+        {
+            Host.routines.RemoveAll(r => r.owner == this);
+        }
+
         /// <summary>
         /// Runs after the delay even when the object is inactive by then.
         /// </summary>

@@ -51,6 +51,11 @@ namespace UnityEngine
         public static float time => frameCount * deltaTime;
     }
 
+    public static class Mathf
+    {
+        public static float Max(float a, float b) => Math.Max(a, b);
+    }
+
     public static class Debug
     {
         public static void Log(object message) => Console.Error.WriteLine(message);
@@ -100,6 +105,10 @@ namespace UnityEngine
     public class AssetBundle : Object
     {
         public static AssetBundle LoadFromFile(string path) => File.Exists(path) ? new AssetBundle { name = path } : null;
+
+        public static void UnloadAllAssetBundles(bool unloadAllObjects)
+        {
+        }
     }
 
     public class Texture2D : Object

@@ -13,10 +13,13 @@ namespace UnityEngine.Networking
     {
         static readonly HttpClient client = new HttpClient();
         HttpRequestMessage request;
+        float progress;
+        bool disposed;
         Dictionary<string, string> responseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         public DownloadHandler downloadHandler = new DownloadHandler();
-        public float downloadProgress { get; private set; }
+        public float downloadProgress => disposed ? throw new ObjectDisposedException(nameof(UnityWebRequest)) : progress;
+        public string error { get; private set; }
         public ulong downloadedBytes { get; private set; }
 
         public UnityWebRequest(string url, HttpMethod method)
@@ -33,7 +36,8 @@ namespace UnityEngine.Networking
         public void SetRequestHeader(string name, string value) => request.Headers.TryAddWithoutValidation(name, value);
 
         /// <summary>
-        /// A missing file, a failed request or no network gives empty data, and is logged.
+        /// A missing file, a failed request, an HTTP error status or no network sets error; the first three give
+        /// empty data and are logged.
         /// </summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -52,6 +56,7 @@ namespace UnityEngine.Networking
                 else
                 {
                     HttpResponseMessage response = client.Send(request);
+                    error = response.IsSuccessStatusCode ? null : "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
                     foreach (var header in response.Headers.Concat(response.Content.Headers))
                     {
                         responseHeaders[header.Key] = string.Join(",", header.Value);
@@ -62,16 +67,21 @@ namespace UnityEngine.Networking
             catch (Exception e)
             {
                 Debug.Log(request.RequestUri + ": " + e.Message);
+                error = e.Message;
             }
             downloadHandler.data = data;
             downloadedBytes = (ulong)data.Length;
-            downloadProgress = 1;
+            progress = 1;
             return new UnityWebRequestAsyncOperation();
         }
 
         public string GetResponseHeader(string name) => responseHeaders.TryGetValue(name, out string value) ? value : null;
 
-        public void Dispose() => request.Dispose();
+        public void Dispose()
+        {
+            request.Dispose();
+            disposed = true;
+        }
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
@@ -91,8 +101,7 @@ namespace UnityEngine.Networking
             get
             {
                 Texture2D texture = new Texture2D(8, 8);
-                texture.LoadImage(data);
-                return texture;
+                return texture.LoadImage(data) ? texture : null;
             }
         }
     }
