@@ -53,7 +53,16 @@ public class whatsnewController : MonoBehaviour
 	{
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
-			OnApiResponse(PlayerPrefs.GetString(PlayerPrefsKeys.whatsNew));
+			if (PlayerPrefs.GetString(PlayerPrefsKeys.whatsNew) != string.Empty)
+			{
+				OnApiResponse(PlayerPrefs.GetString(PlayerPrefsKeys.whatsNew));
+			}
+			else
+			{
+				controllersAccess.uIController.loading.gameObject.SetActive(false);
+				controllersAccess.uIController.alert.GetComponent<updateAlert>().msg = "Check your internet connnection!";
+				controllersAccess.uIController.alert.gameObject.SetActive(true);
+			}
 		}
 		else
 		{

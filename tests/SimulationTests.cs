@@ -19,6 +19,11 @@ public class SimulationTests : AppTest
     [Fact]
     public void WhatsNewShowsCardsWithCachedImagesAndLoadsThePageAfterOnScroll()
     {
+        Host.Reachability = NetworkReachability.NotReachable;
+        Start(1.6f);
+        Assert.Equal("Check your internet connnection!", Alert());
+
+        Host.Clear();
         Start(1.6f);
         Assert.Equal(11, Find("WhatsNew/Content").transform.childCount);
         Assert.Equal("Volcanoes", CardText(2, "Lesson name"));
