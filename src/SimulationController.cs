@@ -95,16 +95,16 @@ public class SimulationController : MonoBehaviour {
     {
         print(resp);
         controllersAccess.uIController.loading.gameObject.SetActive(false);
-        Response responsable = JsonUtility.FromJson<Response>(resp);
-        if (responsable.status == true)
+        Response response = JsonUtility.FromJson<Response>(resp);
+        if (response.status == true)
         {
             // A good response is cached, keyed by the first data item's id.
-            PlayerPrefs.SetString(PlayerPrefsKeys.simualtion + responsable.data[0].simulation_id, resp);
-            files = responsable.data[0].files;
-            mainScene = responsable.data[0].mainScene;
-            unityQuest = responsable.data[0].unityQuest;
-            simulationID = responsable.data[0].simulation_id;
-            foreach (var item in responsable.data)
+            PlayerPrefs.SetString(PlayerPrefsKeys.simualtion + response.data[0].simulation_id, resp);
+            files = response.data[0].files;
+            mainScene = response.data[0].mainScene;
+            unityQuest = response.data[0].unityQuest;
+            simulationID = response.data[0].simulation_id;
+            foreach (var item in response.data)
             {
 
                 FillSimulationData(item);
@@ -114,7 +114,7 @@ public class SimulationController : MonoBehaviour {
         }
         else
         {
-            controllersAccess.uIController.alert.GetComponent<updateAlert>().msg = responsable.msg;
+            controllersAccess.uIController.alert.GetComponent<updateAlert>().msg = response.msg;
             controllersAccess.uIController.alert.gameObject.SetActive(true);
         }
     }

@@ -20,7 +20,7 @@ public class gradeController : MonoBehaviour
     [HideInInspector]
     public string simulation_id;
 
-    GameObject tempNews;
+    GameObject tempButton;
     public GameObject SCHOOL;
     public GameObject GRADE;
 
@@ -106,60 +106,60 @@ public class gradeController : MonoBehaviour
             PlayerPrefs.SetString(PlayerPrefsKeys.school, resp);
             foreach (DataItem item in fullresp.data)
             {
-                FillNewsData(item);
+                FillSchoolData(item);
             }
 
         }
 
     }
-    public void fillGrade(gradeofSchool resp)
+    public void fillGrade(gradeofSchool grade)
     {
-        FillNewsDataGrade(resp);
+        FillGradeData(grade);
     }
 
     /// <summary>
     /// Each school button carries its school_type_id, so MoveToGrade can find its grades.
     /// </summary>
-    void FillNewsData(DataItem dataItem)
+    void FillSchoolData(DataItem dataItem)
     {
-        tempNews = Instantiate(this.SCHOOL);
+        tempButton = Instantiate(this.SCHOOL);
         // Scale is reset after parenting, because SetParent keeps world scale and could shrink or
         // grow the item.
-        tempNews.transform.SetParent(contentContainer.transform);
-        tempNews.transform.localScale = Vector3.one;
-        tempNews.GetComponent<DataFields>().id = dataItem.school_type_id;
+        tempButton.transform.SetParent(contentContainer.transform);
+        tempButton.transform.localScale = Vector3.one;
+        tempButton.GetComponent<DataFields>().id = dataItem.school_type_id;
       
 
         // Non-English names are reshaped and right-aligned to read right to left.
         if (!controllersAccess.uIController.IsEnglish(dataItem.name))
         {
-            tempNews.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = ArabicFixerUI.FixByLength(dataItem.name, true, true, 50);
-            GameObject text= tempNews.transform.Find("Text").gameObject;
+            tempButton.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = ArabicFixerUI.FixByLength(dataItem.name, true, true, 50);
+            GameObject text= tempButton.transform.Find("Text").gameObject;
             text.GetComponent<UnityEngine.UI.Text>().alignment = TextAnchor.MiddleRight;
         }
         else
         {
-            tempNews.transform.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = dataItem.name;
+            tempButton.transform.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = dataItem.name;
         }
 
     }
 
-    void FillNewsDataGrade(gradeofSchool dataItem)
+    void FillGradeData(gradeofSchool dataItem)
     {
-        tempNews = Instantiate(this.GRADE);
-        tempNews.transform.SetParent(contentContainer.transform);
-        tempNews.transform.localScale = Vector3.one;
-        tempNews.GetComponent<DataFields>().id = dataItem.grade_id;
+        tempButton = Instantiate(this.GRADE);
+        tempButton.transform.SetParent(contentContainer.transform);
+        tempButton.transform.localScale = Vector3.one;
+        tempButton.GetComponent<DataFields>().id = dataItem.grade_id;
 
         if (!controllersAccess.uIController.IsEnglish(dataItem.grade_name))
         {
-            tempNews.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = ArabicFixerUI.FixByLength(dataItem.grade_name, true, true, 50);
-            GameObject text = tempNews.transform.Find("Text").gameObject;
+            tempButton.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = ArabicFixerUI.FixByLength(dataItem.grade_name, true, true, 50);
+            GameObject text = tempButton.transform.Find("Text").gameObject;
             text.GetComponent<UnityEngine.UI.Text>().alignment = TextAnchor.MiddleRight;
         }
         else
         {
-            tempNews.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = dataItem.grade_name;
+            tempButton.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = dataItem.grade_name;
         }
 
     }

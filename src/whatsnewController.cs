@@ -216,7 +216,7 @@ public class whatsnewController : MonoBehaviour
 		return null;
 	}
 
-	IEnumerator FillImages(Response reps)
+	IEnumerator FillImages(Response response)
 	{
 		UnityWebRequest www;
 		if (Application.internetReachability == NetworkReachability.NotReachable)
@@ -224,7 +224,7 @@ public class whatsnewController : MonoBehaviour
 			int i = (currentpage - 1) * 10;
 
 
-			foreach (var dataItem in reps.data[0].items)
+			foreach (var dataItem in response.data[0].items)
 			{
 				i++;
 
@@ -252,7 +252,7 @@ public class whatsnewController : MonoBehaviour
 		{
 			int i = (currentpage - 1) * 10;
 			i++;
-			foreach (var dataItem in reps.data[0].items)
+			foreach (var dataItem in response.data[0].items)
 			{
 				int pos = dataItem.image.LastIndexOf("/") + 1;
 				string imageName = dataItem.image.Substring(pos, dataItem.image.Length - pos);
