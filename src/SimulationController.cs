@@ -199,11 +199,9 @@ public class SimulationController : MonoBehaviour {
 
             if (www.downloadHandler.data.Length > 0)
             {
-                Sprite temp = Sprite.Create(((DownloadHandlerTexture)www.downloadHandler).texture,
+                GameObject.Find("Lisson Image").GetComponent<Image>().sprite = Sprite.Create(((DownloadHandlerTexture)www.downloadHandler).texture,
                new Rect(0, 0, ((DownloadHandlerTexture)www.downloadHandler).texture.width, ((DownloadHandlerTexture)www.downloadHandler).texture.height),
                  new Vector2(0, 0));
-
-                GameObject.Find("Lisson Image").GetComponent<Image>().sprite = temp;
             }
             www.Dispose();
         }
@@ -221,11 +219,9 @@ public class SimulationController : MonoBehaviour {
             // and then written to the cache.
             if (www.downloadHandler.data.Length > 0)
             {
-                Sprite temp = Sprite.Create(((DownloadHandlerTexture)www.downloadHandler).texture,
+                GameObject.Find("Lisson Image").GetComponent<Image>().sprite = Sprite.Create(((DownloadHandlerTexture)www.downloadHandler).texture,
                new Rect(0, 0, ((DownloadHandlerTexture)www.downloadHandler).texture.width, ((DownloadHandlerTexture)www.downloadHandler).texture.height),
                  new Vector2(0, 0));
-
-                GameObject.Find("Lisson Image").GetComponent<Image>().sprite = temp;
                 www.Dispose();
             }
             else
@@ -425,13 +421,13 @@ public class SimulationController : MonoBehaviour {
             if (mode == "normal")
             {
 
-                StartCoroutine(LanbeVan.VR.SDK.SceneLoader.LoadSceneWithDevice(mainScene, false));
+                StartCoroutine(SceneLoader.LoadSceneWithDevice(mainScene, false));
             }
             else
             {
                 // Headset mode forces landscape before the scene loads.
                 Screen.orientation = ScreenOrientation.LandscapeLeft;
-                StartCoroutine(LanbeVan.VR.SDK.SceneLoader.LoadSceneWithDevice(mainScene, true));
+                StartCoroutine(SceneLoader.LoadSceneWithDevice(mainScene, true));
 
             }
         }

@@ -18,8 +18,6 @@ public class fixArabicInputData : MonoBehaviour
 
     string buffer;
 
-    string edited;
-
 
     private void OnEnable()
     {
@@ -63,9 +61,7 @@ public class fixArabicInputData : MonoBehaviour
     {
         // Replaces the field text with the reshaped record; the 50 is the same length limit used
         // elsewhere.
-        edited= ArabicFixerUI.FixByLength(before.ToString(), true, true, 50);
-
-        input.text = edited;
+        input.text = ArabicFixerUI.FixByLength(before.ToString(), true, true, 50);
     }
 
 

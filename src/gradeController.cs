@@ -134,12 +134,11 @@ public class gradeController : MonoBehaviour
         if (!controllersAccess.uIController.IsEnglish(dataItem.name))
         {
             tempButton.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = ArabicFixerUI.FixByLength(dataItem.name, true, true, 50);
-            GameObject text= tempButton.transform.Find("Text").gameObject;
-            text.GetComponent<UnityEngine.UI.Text>().alignment = TextAnchor.MiddleRight;
+            tempButton.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().alignment = TextAnchor.MiddleRight;
         }
         else
         {
-            tempButton.transform.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = dataItem.name;
+            tempButton.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = dataItem.name;
         }
 
     }
@@ -154,8 +153,7 @@ public class gradeController : MonoBehaviour
         if (!controllersAccess.uIController.IsEnglish(dataItem.grade_name))
         {
             tempButton.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text = ArabicFixerUI.FixByLength(dataItem.grade_name, true, true, 50);
-            GameObject text = tempButton.transform.Find("Text").gameObject;
-            text.GetComponent<UnityEngine.UI.Text>().alignment = TextAnchor.MiddleRight;
+            tempButton.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().alignment = TextAnchor.MiddleRight;
         }
         else
         {

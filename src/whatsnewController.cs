@@ -108,7 +108,7 @@ public class whatsnewController : MonoBehaviour
 
 	void ResetContent()
 	{
-		for (int i = 1; i < contentContainer.transform.transform.childCount; i++)
+		for (int i = 1; i < contentContainer.transform.childCount; i++)
 		{
 			Destroy(contentContainer.transform.GetChild(i).gameObject);
 		}
@@ -163,8 +163,7 @@ public class whatsnewController : MonoBehaviour
 
 			tempNews.transform.GetChild(0).transform.Find("Lesson name").GetComponent<Text>().text = ArabicSupportUI.ArabicFixerUI.FixByLength(dataItem.name, true, true, 50);
 
-			GameObject targetGameObject = tempNews.transform.GetChild(0).transform.Find("Lesson name").gameObject;
-			targetGameObject.GetComponent<Text>().alignment = TextAnchor.UpperRight;
+			tempNews.transform.GetChild(0).transform.Find("Lesson name").GetComponent<Text>().alignment = TextAnchor.UpperRight;
 		}
 		else
 		{
@@ -265,9 +264,7 @@ public class whatsnewController : MonoBehaviour
 				if (www.downloadHandler.data.Length > 0)
 				{
 
-					Sprite temp = Sprite.Create(((DownloadHandlerTexture)www.downloadHandler).texture, new Rect(0, 0, ((DownloadHandlerTexture)www.downloadHandler).texture.width, ((DownloadHandlerTexture)www.downloadHandler).texture.height), new Vector2(0, 0));
-
-					contentContainer.transform.GetChild(i).transform.Find("Image").GetComponent<Image>().sprite = temp;
+					contentContainer.transform.GetChild(i).transform.Find("Image").GetComponent<Image>().sprite = Sprite.Create(((DownloadHandlerTexture)www.downloadHandler).texture, new Rect(0, 0, ((DownloadHandlerTexture)www.downloadHandler).texture.width, ((DownloadHandlerTexture)www.downloadHandler).texture.height), new Vector2(0, 0));
 
 					www.Dispose();
 					Resources.UnloadUnusedAssets();
@@ -427,7 +424,7 @@ public class whatsnewController : MonoBehaviour
 				return;
 			}
 			AssetBundle.UnloadAllAssetBundles(false);
-			AssetBundle SceneAssetBundle = AssetBundle.LoadFromFile(bundlePath);
+			AssetBundle.LoadFromFile(bundlePath);
 			if (mode == "normal")
 			{
 				StartCoroutine(SceneLoader.LoadSceneWithDevice(mainScene, false));
